@@ -165,13 +165,14 @@ public class GameTests {
     Assert.Equal(EStageState.PassedLastGate, StageManager.Instance.stageState);
     Assert.Equal(StageManager.Instance.finishChatText, GameHud.Instance.txtChat.text);
     Assert.DoesNotContain("stop Bass", output.ToString());
-    string trench = string.Join("\n", Lines(Frame(), "Trench/").Select(line => line.Split(':')[0].Substring(4)));
+    string TrenchPlaces() => string.Join("\n", Lines(Frame(), "Trench/").Select(line => line.Split(':')[0].Substring(4)));
+    string trench = TrenchPlaces();
 
     Until(() => StageManager.Instance.stageState == EStageState.Finish);
     float cameraZ = Camera.main.transform.position.z;
     Play(null, 3f);
     Assert.Equal(cameraZ, Camera.main.transform.position.z);
-    Assert.Equal(trench, string.Join("\n", Lines(Frame(), "Trench/").Select(line => line.Split(':')[0].Substring(4))));
+    Assert.Equal(trench, TrenchPlaces());
     Assert.Single(Lines(output.ToString(), "stop Bass"));
     Assert.EndsWith("scene Title\n", Play(null, 0.1f, "0 Return"));
   }
