@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Each sound gets a new GameObject and AudioSource so sounds overlap; nothing here destroys them
-/// after they finish.
+/// Each sound gets a new GameObject and AudioSource so sounds overlap; each is destroyed once its
+/// clip has finished.
 /// </summary>
 public class SoundManager : MonoBehaviour {
   public static SoundManager Instance;
@@ -21,6 +21,7 @@ public class SoundManager : MonoBehaviour {
     AudioSource source = soundObject.AddComponent<AudioSource>();
     source.clip = clip;
     source.Play();
+    Destroy(soundObject, clip.length);
   }
 
   public void PlayExplosion() {

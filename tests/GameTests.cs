@@ -129,12 +129,14 @@ public class GameTests {
     Assert.Equal("120", GameHud.Instance.txtScoreValue.text);
     Assert.Equal("1", GameHud.Instance.txtGatesPassed.text);
     Assert.Contains("play PassGate", output.ToString());
+    Assert.NotNull(GameObject.Find("z - Sound PassGate"));
     Assert.Contains("BowWave(Clone) z", Frame());
     Assert.Equal(1.2f, StageManager.Instance.GetSpeedScalar(), 4);
 
     FlyGates(1, 1);
     Assert.Equal(new[] { true, true, false }, GameHud.Instance.iconHealthObjects.Select(icon => icon.activeSelf));
     Assert.Contains("play Hurt1", output.ToString());
+    Assert.Null(GameObject.Find("z - Sound PassGate"));
     Assert.Equal("120", GameHud.Instance.txtScoreValue.text);
     Assert.Equal(1f, StageManager.Instance.GetSpeedScalar());
   }

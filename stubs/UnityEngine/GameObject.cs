@@ -39,10 +39,10 @@ namespace UnityEngine {
     }
 
     /// <summary>
-    /// The object goes at the end of the frame.
+    /// The object goes at the end of the frame, or of the first frame after t seconds.
     /// </summary>
-    public static void Destroy(GameObject obj) {
-      PlayerLoop.destroyed.Add(obj);
+    public static void Destroy(GameObject obj, float t = 0f) {
+      PlayerLoop.destroyed.Add((obj, Time.time + t));
     }
 
     public void StartCoroutine(string methodName) {
@@ -77,6 +77,11 @@ namespace UnityEngine {
       components.Add(transform);
       PlayerLoop.objects.Add(this);
     }
+
+    /// <summary>
+    /// The first active object in the scene with this name.
+    /// </summary>
+    public static GameObject Find(string name) => PlayerLoop.objects.FirstOrDefault(o => o.activeInHierarchy && o.name == name);
 
     public void SetActive(bool value) {
       activeSelf = value;

@@ -13,7 +13,7 @@ namespace UnityEngine {
     public static TextWriter output = Console.Out;
 
     internal static readonly List<GameObject> objects = new List<GameObject>();
-    internal static readonly List<GameObject> destroyed = new List<GameObject>();
+    internal static readonly List<(GameObject gameObject, float time)> destroyed = new List<(GameObject, float)>();
     internal static readonly List<(MonoBehaviour behaviour, string name, IEnumerator routine, int frame)> coroutines = new List<(MonoBehaviour, string, IEnumerator, int)>();
     internal static readonly List<(MonoBehaviour behaviour, string name, float time)> invokes = new List<(MonoBehaviour, string, float)>();
     internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
@@ -175,11 +175,11 @@ namespace UnityEngine {
         Send(behaviour, "LateUpdate");
       }
 
-      foreach (GameObject gameObject in destroyed.ToList()) {
-        gameObject.transform.parent?.children.Remove(gameObject.transform);
-        Remove(gameObject);
+      foreach (var destroy in destroyed.Where(d => d.time <= Time.time + 0.0001f).ToList()) {
+        destroyed.Remove(destroy);
+        destroy.gameObject.transform.parent?.children.Remove(destroy.gameObject.transform);
+        Remove(destroy.gameObject);
       }
-      destroyed.Clear();
       LoadPendingScene();
     }
 
@@ -205,6 +205,7 @@ namespace UnityEngine {
       foreach (GameObject gameObject in objects.Where(o => o.transform.parent == null).ToList()) {
         Remove(gameObject);
       }
+      destroyed.Clear();
       sceneName = pendingScene;
       pendingScene = null;
       levelFrame = 0;
