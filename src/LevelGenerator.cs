@@ -12,7 +12,7 @@ public class LevelGenerator : MonoBehaviour {
 
   void Awake() {
     for (int i = 0; i < gateCount; i++) {
-      GameObject gateObject = (GameObject)Instantiate(gatePrefab, Vector3.forward * gateDistance * (i+1), gatePrefab.transform.rotation);
+      GameObject gateObject = Instantiate(gatePrefab, Vector3.forward * gateDistance * (i+1), gatePrefab.transform.rotation);
       gateObject.transform.parent = transform;
     }
   }

@@ -131,13 +131,13 @@ public class StageManager : MonoBehaviour {
       // entries for the later gates.
       int gateKeyId = gateIds[i] - 1;
       Vector3 targetPosition = Vector3.forward * (startDistance + (gateDistance*i));
-      GameObject gateObject = (GameObject)Instantiate(gatePrefabs[gateKeyId], targetPosition, gatePrefabs[gateKeyId].transform.rotation);
+      GameObject gateObject = Instantiate(gatePrefabs[gateKeyId], targetPosition, gatePrefabs[gateKeyId].transform.rotation);
       gateObject.transform.parent = transform;
       gateObject.name = "Gate " + i;
       gateObject.GetComponent<Gate>().SetKeyType(gateKeyId);
       gateObjects[i] = gateObject;
 
-      GameObject gateHolderObject = (GameObject)Instantiate(gateHolderPrefab, targetPosition, gateHolderPrefab.transform.rotation);
+      GameObject gateHolderObject = Instantiate(gateHolderPrefab, targetPosition, gateHolderPrefab.transform.rotation);
       gateHolderObject.transform.parent = transform;
       gateHolderObject.name = "Gate " + i + " Holder";
     }
@@ -213,7 +213,7 @@ public class StageManager : MonoBehaviour {
           }
           else {
             // The bow wave spawns at the vessel's z and moves at 40 units per second.
-            GameObject newWave = (GameObject)Instantiate(bowWavePrefab, new Vector3(0f, -2f, Vessel.Instance.transform.position.z), bowWavePrefab.transform.rotation);
+            GameObject newWave = Instantiate(bowWavePrefab, new Vector3(0f, -2f, Vessel.Instance.transform.position.z), bowWavePrefab.transform.rotation);
             newWave.GetComponent<BowWave>().SetSpeed(40f);
 
             // Each pass adds 0.1 and each hit removes 0.5, both kept within 0 to 1; e.g. 0.8 after
