@@ -143,8 +143,8 @@ public class StageManager : MonoBehaviour {
     }
 
     // FOV spans 90 to 110 and the speed scalar 1 to 3 as percentMaxSpeed goes from 0 to 1.
-    deltaFOV = 20f;
-    deltaSpeedScalar = 2f;
+    deltaFOV = MAX_FOV - MIN_FOV;
+    deltaSpeedScalar = MAX_SPEED_SCALAR - MIN_SPEED_SCALAR;
 
     cameraBackgroundColor = Camera.main.backgroundColor;
 
@@ -331,8 +331,7 @@ public class StageManager : MonoBehaviour {
       case EStageState.Flying:
         GameHud.Instance.SetScoreVisible(true);
         GameHud.Instance.SetHealthVisible(true);
-        // Matches vesselHitPoints, which starts at 3.
-        GameHud.Instance.SetHealth(3);
+        GameHud.Instance.SetHealth(vesselHitPoints);
         GameHud.Instance.SetShapeButtonsVisible(true, false, false);
         Vessel.Instance.GoToState(EVesselState.Flying);
         GameHud.Instance.SetGatesPassedVisible(true);
